@@ -1,0 +1,17 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    // Opens a WCF channel of T to the Kactus application server at net.tcp://{host}:{port}/{T's name without its leading I}.
+    public class ServiceWrapper<T>
+    {
+        public T Channel { get; private set; }
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            string address = "net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name.Substring(1);
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(address));
+            Channel = factory.CreateChannel();
+        }
+    }
+}
