@@ -13,7 +13,7 @@ namespace KactusServer
     public class KactusServer : IKBeGencpWCF
     {
         static readonly Dictionary<string, Dictionary<string, List<string>>> companies = new Dictionary<string, Dictionary<string, List<string>>>();
-        static readonly List<int> processes = new List<int>();
+        static int processes;
         string user;
         string company = "";
 
@@ -46,14 +46,12 @@ namespace KactusServer
                 throw new FaultException("Sesión no iniciada");
         }
 
+        // Callers hold the lock on companies.
         List<string> Records(string provider)
         {
-            lock (companies)
-            {
-                if (!companies.ContainsKey(company)) companies[company] = new Dictionary<string, List<string>>();
-                if (!companies[company].ContainsKey(provider)) companies[company][provider] = new List<string>();
-                return companies[company][provider];
-            }
+            if (!companies.ContainsKey(company)) companies[company] = new Dictionary<string, List<string>>();
+            if (!companies[company].ContainsKey(provider)) companies[company][provider] = new List<string>();
+            return companies[company][provider];
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
@@ -182,12 +180,11 @@ namespace KactusServer
             pDataOut = null;
             pStError = null;
             int number = Convert.ToInt32(pDataIn[0]);
-            lock (processes)
-                if (!processes.Contains(number))
-                {
-                    pStError = "Proceso no existe";
-                    return 1;
-                }
+            if (number < 1 || number > processes)
+            {
+                pStError = "Proceso no existe";
+                return 1;
+            }
             pDataOut = new object[] { number, 100 };
             return 0;
         }
@@ -196,11 +193,7 @@ namespace KactusServer
         {
             Call("Procesar", pDataIn);
             pStError = null;
-            lock (processes)
-            {
-                processes.Add(processes.Count + 1);
-                pDataOut = new object[] { processes.Count };
-            }
+            pDataOut = new object[] { Interlocked.Increment(ref processes) };
             return 0;
         }
     }
