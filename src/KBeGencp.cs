@@ -93,15 +93,8 @@ namespace KBeGencpBD
                     }
                  catch (TimeoutException timeoutException)
                     {
-                                InicializaServer();
-
-                                object vres;
-                                vres =
-                                    com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                                if (vres == null)
-                                    return System.DBNull.Value;
-                                else
-                                    return vres;
+                        throw new COMException(timeoutException.GetType().FullName +
+                                                   Message);
                     }
                  catch (Exception e)
                         {
@@ -532,12 +525,7 @@ namespace KBeGencpBD
              }
             catch (TimeoutException timeoutException)
               {
-                InicializaServer();
-                object[] Data = (object[])pDataIN;
-                object[] DataOUT;
-                int nRes = com.EjecutarSQL(Data, out DataOUT, out pStError);
-                pDataOUT = DataOUT;
-                return nRes;
+                throw new COMException(timeoutException.GetType().FullName + "  " + Message);
               }
             catch (Exception e)
               {

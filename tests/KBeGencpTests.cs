@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Runtime.Remoting;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Threading;
 using KBeGencpBD;
 using Xunit;
 
@@ -212,6 +213,26 @@ namespace KBeGencpBD.Tests
                 Assert.Equal("1 Ana", Get(client, "Reinicio", -1, out recsOut));
                 restarted.Abort();
             }
+        }
+
+        [Fact]
+        public void WritesWhoseReplyTimesOutAreNotSentAgain()
+        {
+            KBeGencp client = Login("timeout");
+            IContextChannel channel = (IContextChannel)typeof(KBeGencp).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+            channel.OperationTimeout = TimeSpan.FromSeconds(1);
+            object records = typeof(KactusServer.KactusServer).GetField("companies", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            ManualResetEvent held = new ManualResetEvent(false);
+            Thread holder = new Thread(() => { lock (records) { held.Set(); Thread.Sleep(5000); } });
+            holder.Start();
+            held.WaitOne();
+
+            // The server waits on the records lock past the client's timeout; the session stays busy, so EjecutarSQL times out too.
+            Assert.Throws<COMException>(() => Apply(client, "Empleados", "1 Ana"));
+            object dataOut;
+            string error;
+            Assert.Throws<COMException>(() => client.EjecutarSQL(new object[] { "UPDATE" }, out dataOut, out error));
+            holder.Join();
         }
 
         [Fact]
