@@ -64,6 +64,12 @@ namespace KBeGencpBD.Tests
             }
         }
 
+        // The client's WCF channel, which KBeGencp keeps in its private field com.
+        static object Channel(KBeGencp client)
+        {
+            return typeof(KBeGencp).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
+        }
+
         static object Get(KBeGencp client, string provider, int count, out int recsOut)
         {
             object parameters = DBNull.Value, ownerData = null;
@@ -219,8 +225,7 @@ namespace KBeGencpBD.Tests
         public void WritesWhoseReplyTimesOutAreNotSentAgain()
         {
             KBeGencp client = Login("timeout");
-            IContextChannel channel = (IContextChannel)typeof(KBeGencp).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
-            channel.OperationTimeout = TimeSpan.FromSeconds(1);
+            ((IContextChannel)Channel(client)).OperationTimeout = TimeSpan.FromSeconds(1);
             object records = typeof(KactusServer.KactusServer).GetField("companies", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             ManualResetEvent held = new ManualResetEvent(false);
             Thread holder = new Thread(() => { lock (records) { held.Set(); Thread.Sleep(5000); } });
@@ -244,7 +249,7 @@ namespace KBeGencpBD.Tests
 
             // Mono leaves a channel open when its server drops, so the channel behind Mono's proxy is faulted by hand.
             KBeGencp faulted = Login("dispose");
-            object proxy = typeof(KBeGencp).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(faulted);
+            object proxy = Channel(faulted);
             object realProxy = RemotingServices.GetRealProxy(proxy);
             object channel = realProxy.GetType().GetField("channel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(realProxy);
             typeof(CommunicationObject).GetMethod("Fault", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(channel, null);
