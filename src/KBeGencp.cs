@@ -74,9 +74,9 @@ namespace KBeGencpBD
                             return vres;
 
                     }
-                 catch (System.ServiceModel.FaultException badTripException)
+                 catch (System.ServiceModel.FaultException faultException)
                         {
-                            throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                            throw new System.Runtime.InteropServices.COMException(faultException.Message);
                         }
                  catch (CommunicationException communicationException)
                     { 
@@ -128,9 +128,9 @@ namespace KBeGencpBD
                             return vres;
                        
                         }
-                 catch (System.ServiceModel.FaultException badTripException)
+                 catch (System.ServiceModel.FaultException faultException)
                         {
-                            throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                            throw new System.Runtime.InteropServices.COMException(faultException.Message);
                         }
                  catch (CommunicationException communicationException)                 
                     {
@@ -178,9 +178,9 @@ namespace KBeGencpBD
                         {
                             return com.AS_DataRequest(ProviderName, aData);
                         }
-                 catch (System.ServiceModel.FaultException badTripException)
+                 catch (System.ServiceModel.FaultException faultException)
                         {
-                            throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                            throw new System.Runtime.InteropServices.COMException(faultException.Message);
                         }
                  catch (CommunicationException communicationException)                 
                     {
@@ -204,9 +204,9 @@ namespace KBeGencpBD
                         {
                             return com.AS_GetProviderNames();       
                         }
-                 catch (System.ServiceModel.FaultException badTripException)
+                 catch (System.ServiceModel.FaultException faultException)
                         {
-                            throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                            throw new System.Runtime.InteropServices.COMException(faultException.Message);
                         }
                  catch (CommunicationException communicationException)                 
                     {
@@ -230,9 +230,9 @@ namespace KBeGencpBD
                         {
                             return com.AS_GetParams(ProviderName, ref OwnerData);
                         }
-                 catch (System.ServiceModel.FaultException badTripException)
+                 catch (System.ServiceModel.FaultException faultException)
                         {
-                            throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                            throw new System.Runtime.InteropServices.COMException(faultException.Message);
                         }
                  catch (CommunicationException communicationException)                 
                     {
@@ -256,9 +256,9 @@ namespace KBeGencpBD
                         {
                             return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
                         }
-                 catch  (System.ServiceModel.FaultException badTripException)
+                 catch  (System.ServiceModel.FaultException faultException)
                         {
-                            throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                            throw new System.Runtime.InteropServices.COMException(faultException.Message);
                         }
                  catch (CommunicationException communicationException)                 
                     {
@@ -282,9 +282,9 @@ namespace KBeGencpBD
                   {
                     com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
                   }
-            catch (System.ServiceModel.FaultException badTripException)
+            catch (System.ServiceModel.FaultException faultException)
                   {
-                    throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                    throw new System.Runtime.InteropServices.COMException(faultException.Message);
                   }
             catch (CommunicationException communicationException)                 
                   {
@@ -315,9 +315,9 @@ namespace KBeGencpBD
                 return vRes;
 
             }
-            catch (System.ServiceModel.FaultException badTripException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-               throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+               throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException communicationException)
             {
@@ -351,10 +351,10 @@ namespace KBeGencpBD
                 pDataOUT = data_out;
                 return vRes;
             }
-            catch (System.ServiceModel.FaultException badTripException)
+            catch (System.ServiceModel.FaultException faultException)
             {
 
-                throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException communicationException)
             {
@@ -376,9 +376,9 @@ namespace KBeGencpBD
             {
                 return com.BuscarFechaServidor();
             }
-            catch (System.ServiceModel.FaultException badTripException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException communicationException)
             {
@@ -401,9 +401,9 @@ namespace KBeGencpBD
                 com.ActualizarSalidas(pStCodProg);
                
             }
-            catch (System.ServiceModel.FaultException badTripException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException communicationException)
             {
@@ -429,9 +429,9 @@ namespace KBeGencpBD
                 pDataOUT = data_out;
                 
             }
-            catch (System.ServiceModel.FaultException badTripException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException communicationException)
             {
@@ -456,9 +456,9 @@ namespace KBeGencpBD
                 return vRes;
              }
 
-             catch (System.ServiceModel.FaultException badTripException)
+             catch (System.ServiceModel.FaultException faultException)
              {
-                 throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                 throw new System.Runtime.InteropServices.COMException(faultException.Message);
              }
              catch (CommunicationException communicationException)
              {
@@ -481,10 +481,10 @@ namespace KBeGencpBD
                 object[] Data = (object[])pDataIN;
                 com.AsignaEmpresa(Data);                
             }
-           catch (System.ServiceModel.FaultException badTripException)
+           catch (System.ServiceModel.FaultException faultException)
            {
                
-               throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+               throw new System.Runtime.InteropServices.COMException(faultException.Message);
            }
            catch (CommunicationException communicationException)
            {
@@ -510,9 +510,9 @@ namespace KBeGencpBD
                 pDataOUT = DataOUT;
                 return nRes;
              }
-            catch (System.ServiceModel.FaultException badTripException)
+            catch (System.ServiceModel.FaultException faultException)
              {
-                throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
              }
             catch (CommunicationException communicationException)
              {
@@ -543,9 +543,9 @@ namespace KBeGencpBD
                 pDataOut = DataOUT;
                 return nRes;
             }
-            catch (System.ServiceModel.FaultException badTripException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException communicationException)
             {
@@ -581,9 +581,9 @@ namespace KBeGencpBD
                 pDataOut = DataOUT;
                 return nRes;
             }
-            catch (System.ServiceModel.FaultException badTripException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(badTripException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException communicationException)
             {
