@@ -11,7 +11,7 @@ namespace KBeGencpBD
     [Guid("2CD7DD52-FD5A-45C2-A3F1-920548E93888")]
     public interface IKBeGencp
     {   
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);                
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -32,15 +32,15 @@ namespace KBeGencpBD
         object g_data_in = null;
         object g_data_out = null;
         string g_Txterror = null;
-        string g_valueA = null;
-        string g_valueB = null;
+        string g_host = null;
+        string g_port = null;
         public KBeGencp()
         {
         }
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -48,11 +48,11 @@ namespace KBeGencpBD
             }
         }
 
-        public void Set_Appserver(string valueA , string valueB)
+        public void Set_Appserver(string host , string port)
             {
-                g_valueA = valueA;
-                g_valueB = valueB;
-                ServiceWrapper<IKBeGencpWCF> wrapper = new ServiceWrapper<IKBeGencpWCF>(valueA, valueB);
+                g_host = host;
+                g_port = port;
+                ServiceWrapper<IKBeGencpWCF> wrapper = new ServiceWrapper<IKBeGencpWCF>(host, port);
                 com = wrapper.Channel;
             }
 
