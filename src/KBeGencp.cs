@@ -451,9 +451,7 @@ namespace KBeGencpBD
         {
              try
              {
-                object[] Data = (object[])pDataIN;
-                int vRes = com.GenerarRMT(Data);
-                return vRes;
+                return com.GenerarRMT((object[])pDataIN);
              }
 
              catch (System.ServiceModel.FaultException faultException)
@@ -478,8 +476,7 @@ namespace KBeGencpBD
         {
            try
            {
-                object[] Data = (object[])pDataIN;
-                com.AsignaEmpresa(Data);                
+                com.AsignaEmpresa((object[])pDataIN);                
             }
            catch (System.ServiceModel.FaultException faultException)
            {
