@@ -307,9 +307,8 @@ namespace KBeGencpBD
             {
                 g_data_in = p_data_in;
 
-                object[] arr_datos = (object[])p_data_in;
                 object[] data_out;
-                int vRes = com.ProgramLogin(arr_datos, out data_out, out p_txtError);
+                int vRes = com.ProgramLogin((object[])p_data_in, out data_out, out p_txtError);
                 p_data_out = data_out;
 
                 return vRes;
@@ -424,8 +423,7 @@ namespace KBeGencpBD
             try
             {
                 object[] data_out;
-                object[] Prog = (object[])pArrPrograma;
-                com.BuscarPathProgramaArreglo(Prog, pStParams, pStTipUsua, pStCodUsua, out data_out);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out data_out);
                 pDataOUT = data_out;
                 
             }
@@ -501,9 +499,8 @@ namespace KBeGencpBD
         {
             try
              {
-                object[] Data = (object[])pDataIN;
                 object[]  DataOUT;
-                int nRes = com.EjecutarSQL(Data,out DataOUT,out pStError);
+                int nRes = com.EjecutarSQL((object[])pDataIN,out DataOUT,out pStError);
                 pDataOUT = DataOUT;
                 return nRes;
              }
@@ -514,9 +511,8 @@ namespace KBeGencpBD
             catch (CommunicationException communicationException)
              {
                 InicializaServer();
-                object[] Data = (object[])pDataIN;
                 object[] DataOUT; 
-                int nRes = com.EjecutarSQL(Data, out DataOUT, out pStError);
+                int nRes = com.EjecutarSQL((object[])pDataIN, out DataOUT, out pStError);
                 pDataOUT = DataOUT;
                 return nRes;
              }
@@ -534,9 +530,8 @@ namespace KBeGencpBD
         {
             try
             {
-                object[] Data = (object[])pDataIn;
                 object[] DataOUT;
-                int nRes = com.Progreso(Data, out DataOUT, out pStError);
+                int nRes = com.Progreso((object[])pDataIn, out DataOUT, out pStError);
                 pDataOut = DataOUT;
                 return nRes;
             }
@@ -547,18 +542,16 @@ namespace KBeGencpBD
             catch (CommunicationException communicationException)
             {
                 InicializaServer();
-                object[] Data = (object[])pDataIn;
                 object[] DataOUT;
-                int nRes = com.Progreso(Data, out DataOUT, out pStError);
+                int nRes = com.Progreso((object[])pDataIn, out DataOUT, out pStError);
                 pDataOut = DataOUT;
                 return nRes;
             }
             catch (TimeoutException timeoutException)
             {
                 InicializaServer();
-                object[] Data = (object[])pDataIn;
                 object[] DataOUT;
-                int nRes = com.Progreso(Data, out DataOUT, out pStError);
+                int nRes = com.Progreso((object[])pDataIn, out DataOUT, out pStError);
                 pDataOut = DataOUT;
                 return nRes;
             }
@@ -572,9 +565,8 @@ namespace KBeGencpBD
         {
             try
             {
-                object[] Data = (object[])pDataIn;
                 object[] DataOUT;
-                int nRes = com.Procesar(Data, out DataOUT, out pStError);
+                int nRes = com.Procesar((object[])pDataIn, out DataOUT, out pStError);
                 pDataOut = DataOUT;
                 return nRes;
             }
